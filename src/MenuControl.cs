@@ -154,12 +154,12 @@ public class MenuControl : MonoBehaviour
 	}
 	
 	public void Back() {
-		// A panel whose x is under 500 is on screen; with its sub-view open, Back returns to its
+		// A panel whose x is at most 500 is on screen; with its sub-view open, Back returns to its
 		// buttons first.
-		if(racePanel.transform.localPosition.x < 500.0f && !racePanel.buttonsOut) {
+		if(racePanel.transform.localPosition.x <= 500.0f && !racePanel.buttonsOut) {
 			racePanel.TransitionnToButtons();
 		}
-		else if(shopPanel.transform.localPosition.x < 500.0f && !shopPanel.buttonsOut) {
+		else if(shopPanel.transform.localPosition.x <= 500.0f && !shopPanel.buttonsOut) {
 			shopPanel.TransitionnToButtons();
 		}
 		else {

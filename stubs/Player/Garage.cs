@@ -59,7 +59,7 @@ namespace Player
 		static GameObject TrackButton()
 		{
 			var go = new GameObject("Track Button");
-			var button = Button(go, "Button");
+			var button = Button(go, "Button", text: string.Empty);
 			button.gameObject.AddComponent<UIDragScrollView>();
 			foreach (string label in new[] { "Name Label", "Difficulty Label", "Time Label" }) Label(button.gameObject, label);
 			foreach (string sprite in new[] { "Image", "Bronze", "Silver", "Gold" }) Sprite(button.gameObject, sprite, sprite.ToLower());

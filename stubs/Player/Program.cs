@@ -52,8 +52,7 @@ namespace Player
 					int space = rest.LastIndexOf(' ');
 					var slider = space < 0 ? null : GameObject.Find(rest.Substring(0, space))?.GetComponent<UISlider>();
 					if (slider == null) Console.WriteLine("no active slider: " + rest);
-					else slider.value = float.Parse(rest.Substring(space + 1), CultureInfo.InvariantCulture);
-					Engine.Frame();
+					Engine.Frame(() => { if (slider != null) slider.value = float.Parse(rest.Substring(space + 1), CultureInfo.InvariantCulture); });
 					return true;
 				case "wait":
 					Engine.Run(float.Parse(rest, CultureInfo.InvariantCulture));
@@ -73,8 +72,7 @@ namespace Player
 		{
 			var go = GameObject.Find(path);
 			if (go == null || !go.activeInHierarchy) Console.WriteLine("no active object: " + path);
-			else go.SendMessage(message, value);
-			Engine.Frame();
+			Engine.Frame(() => go?.SendMessage(message, value));
 			return true;
 		}
 

@@ -100,7 +100,8 @@ namespace UnityEngine
 			for (int i = (int)Math.Round(seconds * 50); i > 0; i--) Frame();
 		}
 
-		public static void Frame()
+		/// <summary>One frame; input, such as the UI's clicks, is handled in its Update step.</summary>
+		public static void Frame(Action input = null)
 		{
 			frameCount++;
 			now += 0.02 * Time.timeScale;
@@ -121,6 +122,11 @@ namespace UnityEngine
 				Physics.Triggers(touching);
 			}
 			Each("Update");
+			if (input != null)
+			{
+				try { input(); }
+				catch (Exception e) { LogException(e); }
+			}
 			foreach (var routine in routines.ToList())
 			{
 				if (routine.owner == null) routines.Remove(routine);
