@@ -154,13 +154,13 @@ public class ShopPanel : MonoBehaviour {
 									NGUITools.PlaySound(upgradePurchaseClip, PlayerPrefs.GetFloat(Constants.VOLUME));
 
 									CarSelectControl.Get().GetSelectedCar().handling = car.handling + improvement.amount;
-									PlayerPrefs.SetFloat(car.id + Constants.CAR_HANDLING, car.handling + improvement.amount);
+									PlayerPrefs.SetFloat(car.id + Constants.CAR_HANDLING, car.handling);
 								}
 								else if(improvement.improvement == "Acceleration") {
 									NGUITools.PlaySound(upgradePurchaseClip, PlayerPrefs.GetFloat(Constants.VOLUME));
 
 									CarSelectControl.Get().GetSelectedCar().acceleration = car.acceleration + improvement.amount;
-									PlayerPrefs.SetFloat(car.id + Constants.CAR_ACCEL, car.acceleration + improvement.amount);
+									PlayerPrefs.SetFloat(car.id + Constants.CAR_ACCEL, car.acceleration);
 								}
 								else if(improvement.improvement == "Color") {
 									NGUITools.PlaySound(paintPurchaseClip, PlayerPrefs.GetFloat(Constants.VOLUME));
@@ -198,7 +198,7 @@ public class ShopPanel : MonoBehaviour {
 									NGUITools.PlaySound(upgradePurchaseClip, PlayerPrefs.GetFloat(Constants.VOLUME));
 
 									CarSelectControl.Get().GetSelectedCar().topSpeed = car.topSpeed + improvement.amount;
-									PlayerPrefs.SetFloat(car.id + Constants.CAR_TOP_SPEED, car.topSpeed + improvement.amount);
+									PlayerPrefs.SetFloat(car.id + Constants.CAR_TOP_SPEED, car.topSpeed);
 								}
 							}
 
