@@ -39,6 +39,7 @@ static class Play
 		Log.Clear();
 		Application.LoadLevel(scene);
 		Engine.Frame();
+		Engine.Frame();
 	}
 
 	public static void Do(params string[] commands)

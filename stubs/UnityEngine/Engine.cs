@@ -12,12 +12,14 @@ namespace UnityEngine
 	public static class Engine
 	{
 		internal static readonly List<GameObject> scene = new List<GameObject>();
+		internal static readonly List<MonoBehaviour> scripts = new List<MonoBehaviour>();
+		internal static readonly List<Collider> colliders = new List<Collider>();
 		private static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		private static readonly List<MonoBehaviour> pendingAwakes = new List<MonoBehaviour>();
 		private static readonly List<Routine> routines = new List<Routine>();
 		private static readonly List<KeyValuePair<Object, double>> destroys = new List<KeyValuePair<Object, double>>();
 		private static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
-		private static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
+		private static readonly Dictionary<(Type, string), (MethodInfo, int)> methods = new Dictionary<(Type, string), (MethodInfo, int)>();
 		private static bool building, makingAsset;
 		private static string requestedScene;
 		internal static double now;
@@ -50,6 +52,14 @@ namespace UnityEngine
 			if (makingAsset) go.asset = true; else scene.Add(go);
 		}
 
+		/// <summary>Keeps the lists of the scene's scripts and colliders.</summary>
+		internal static void Joined(Component component, bool joins)
+		{
+			if (component.go.asset) return;
+			if (component is MonoBehaviour script) { if (joins) scripts.Add(script); else scripts.Remove(script); }
+			if (component is Collider collider) { if (joins) colliders.Add(collider); else colliders.Remove(collider); }
+		}
+
 		/// <summary>Runs Awake on the scripts of an active object and its children that have not woken yet.</summary>
 		internal static void Wake(GameObject go)
 		{
@@ -66,23 +76,25 @@ namespace UnityEngine
 			}
 		}
 
-		internal static MethodInfo Method(Type type, string name)
+		/// <summary>The message method, private ones of base classes included, with its parameter count.</summary>
+		private static (MethodInfo, int) Method(Type type, string name)
 		{
 			if (methods.TryGetValue((type, name), out var found)) return found;
-			for (Type t = type; t != null && found == null; t = t.BaseType)
+			MethodInfo method = null;
+			for (Type t = type; t != null && method == null; t = t.BaseType)
 			{
-				found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+				method = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
 					.FirstOrDefault(m => m.Name == name && m.GetParameters().Length <= 1);
 			}
-			return methods[(type, name)] = found;
+			return methods[(type, name)] = (method, method == null ? 0 : method.GetParameters().Length);
 		}
 
 		/// <summary>Calls a message on a script; an exception is logged and the frame goes on, as in Unity.</summary>
 		internal static void Call(MonoBehaviour script, string name, object value = null)
 		{
-			var method = Method(script.GetType(), name);
+			var (method, parameters) = Method(script.GetType(), name);
 			if (method == null) return;
-			try { method.Invoke(script, method.GetParameters().Length == 0 ? null : new[] { value }); }
+			try { method.Invoke(script, parameters == 0 ? null : new[] { value }); }
 			catch (Exception e) { LogException(e); }
 		}
 
@@ -141,10 +153,9 @@ namespace UnityEngine
 			if (requestedScene != null) LoadNow();
 		}
 
-		private static IEnumerable<MonoBehaviour> Scripts()
+		private static List<MonoBehaviour> Scripts()
 		{
-			return scene.ToList().SelectMany(o => o.components.OfType<MonoBehaviour>().ToList())
-				.Where(s => s.awoken && !s.destroyed && s.enabled && s.gameObject.activeInHierarchy).ToList();
+			return scripts.FindAll(s => s.awoken && s.enabled && s.gameObject.activeInHierarchy);
 		}
 
 		private static void Each(string message)
@@ -201,6 +212,7 @@ namespace UnityEngine
 			{
 				component.destroyed = true;
 				component.go.components.Remove(component);
+				Joined(component, false);
 				return;
 			}
 			if (obj is GameObject go && !go.destroyed)
@@ -214,7 +226,11 @@ namespace UnityEngine
 		{
 			foreach (Transform child in go.transform) Remove(child.gameObject);
 			go.destroyed = true;
-			foreach (var component in go.components) component.destroyed = true;
+			foreach (var component in go.components)
+			{
+				component.destroyed = true;
+				Joined(component, false);
+			}
 			scene.Remove(go);
 		}
 
@@ -286,6 +302,7 @@ namespace UnityEngine
 				var made = (Component)Activator.CreateInstance(component.GetType());
 				made.go = copy;
 				copy.components.Add(made);
+				Joined(made, true);
 				map[component] = made;
 			}
 			foreach (Transform child in original.transform) CopyTree(child.gameObject, copy.transform, map);

@@ -79,11 +79,16 @@ namespace UnityEngine
 			var component = (Component)Activator.CreateInstance(type);
 			component.go = this;
 			components.Add(component);
+			Engine.Joined(component, true);
 			Engine.Wake(this);
 			return component;
 		}
 
-		public T GetComponent<T>() { return components.OfType<T>().FirstOrDefault(); }
+		public T GetComponent<T>()
+		{
+			foreach (var component in components) if (component is T found) return found;
+			return default(T);
+		}
 
 		public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
 

@@ -39,24 +39,22 @@ namespace UnityEngine
 		internal override bool Raycast(Vector3 origin, Vector3 direction, out float distance)
 		{
 			distance = 0f;
-			Vector3 o = transform.InverseTransformPoint(origin) - center, d = transform.InverseTransformVector(direction);
-			float[] from = { o.x, o.y, o.z }, dir = { d.x, d.y, d.z }, half = { size.x / 2, size.y / 2, size.z / 2 };
-			if (Enumerable.Range(0, 3).All(i => System.Math.Abs(from[i]) <= half[i] + 1e-4f)) return false;
+			Vector3 o = transform.InverseTransformPoint(origin) - center, d = transform.InverseTransformVector(direction), h = size * 0.5f;
+			if (System.Math.Abs(o.x) <= h.x + 1e-4f && System.Math.Abs(o.y) <= h.y + 1e-4f && System.Math.Abs(o.z) <= h.z + 1e-4f) return false;
 			float near = 0f, far = float.MaxValue;
-			for (int i = 0; i < 3; i++)
-			{
-				if (System.Math.Abs(dir[i]) < 1e-9f)
-				{
-					if (System.Math.Abs(from[i]) > half[i]) return false;
-					continue;
-				}
-				float t1 = (-half[i] - from[i]) / dir[i], t2 = (half[i] - from[i]) / dir[i];
-				near = Mathf.Max(near, Mathf.Min(t1, t2));
-				far = Mathf.Min(far, Mathf.Max(t1, t2));
-				if (near > far) return false;
-			}
+			if (!Slab(o.x, d.x, h.x, ref near, ref far) || !Slab(o.y, d.y, h.y, ref near, ref far) || !Slab(o.z, d.z, h.z, ref near, ref far)) return false;
 			distance = near;
 			return true;
+		}
+
+		/// <summary>Narrows the ray's span inside the box to where it lies between the two faces of one axis.</summary>
+		private static bool Slab(float from, float dir, float half, ref float near, ref float far)
+		{
+			if (System.Math.Abs(dir) < 1e-9f) return System.Math.Abs(from) <= half;
+			float t1 = (-half - from) / dir, t2 = (half - from) / dir;
+			near = Mathf.Max(near, Mathf.Min(t1, t2));
+			far = Mathf.Min(far, Mathf.Max(t1, t2));
+			return near <= far;
 		}
 	}
 
@@ -97,17 +95,14 @@ namespace UnityEngine
 			hitInfo = new RaycastHit();
 			Vector3 dir = direction.normalized;
 			bool found = false;
-			foreach (var go in Engine.scene)
+			foreach (var collider in Engine.colliders)
 			{
-				if ((layerMask >> go.layer & 1) == 0 || !go.activeInHierarchy) continue;
-				foreach (var collider in go.components.OfType<Collider>())
+				GameObject go = collider.gameObject;
+				if ((layerMask >> go.layer & 1) != 0 && collider.Raycast(origin, dir, out float distance) && distance <= maxDistance && go.activeInHierarchy)
 				{
-					if (collider.Raycast(origin, dir, out float distance) && distance <= maxDistance)
-					{
-						maxDistance = distance;
-						hitInfo = new RaycastHit { point = origin + dir * distance, distance = distance, collider = collider };
-						found = true;
-					}
+					maxDistance = distance;
+					hitInfo = new RaycastHit { point = origin + dir * distance, distance = distance, collider = collider };
+					found = true;
 				}
 			}
 			return found;
@@ -119,21 +114,21 @@ namespace UnityEngine
 		/// </summary>
 		internal static void Triggers(HashSet<(Collider, Collider)> touching)
 		{
-			var active = Engine.scene.Where(o => o.activeInHierarchy).ToList();
-			var triggers = active.SelectMany(o => o.components.OfType<Collider>()).Where(c => c.isTrigger).ToList();
-			foreach (var body in active.Where(o => o.GetComponent<Rigidbody>() != null))
+			var active = Engine.colliders.Where(c => c.gameObject.activeInHierarchy).ToList();
+			var triggers = active.Where(c => c.isTrigger).Select(c => (collider: c, bounds: c.bounds)).ToList();
+			foreach (var body in active.Select(c => c.gameObject).Where(o => o.GetComponent<Rigidbody>() != null).Distinct().ToList())
 			{
 				var collider = body.GetComponent<Collider>();
-				if (collider == null || body.destroyed) continue;
+				if (body.destroyed) continue;
+				Bounds bounds = collider.bounds;
 				foreach (var trigger in triggers)
 				{
-					if (trigger.gameObject == body || trigger.destroyed) continue;
-					bool overlapping = collider.bounds.Intersects(trigger.bounds);
-					if (!overlapping) touching.Remove((collider, trigger));
-					else if (touching.Add((collider, trigger)))
+					if (trigger.collider.gameObject == body || trigger.collider.destroyed) continue;
+					if (!bounds.Intersects(trigger.bounds)) touching.Remove((collider, trigger.collider));
+					else if (touching.Add((collider, trigger.collider)))
 					{
-						body.SendMessage("OnTriggerEnter", trigger);
-						trigger.gameObject.SendMessage("OnTriggerEnter", collider);
+						body.SendMessage("OnTriggerEnter", trigger.collider);
+						trigger.collider.gameObject.SendMessage("OnTriggerEnter", collider);
 					}
 				}
 			}
