@@ -6,7 +6,7 @@ using UnityEngine.Purchasing;
 using Xunit;
 using static Play;
 
-public class GarageTests : Dump
+public class GarageTests
 {
 	const string Info = "UI Root/Car Info Panel/";
 	const string Tracks = "UI Root/Race Panel/Track Buttons/Tracks/";

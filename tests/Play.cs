@@ -75,4 +75,3 @@ static class Play
 		PlayerPrefs.SetString(Constants.SELECTED_TRACK_ID, trackId);
 	}
 }
-public class Dump : IDisposable { public void Dispose() { foreach (var l in Play.Log) Console.WriteLine("LOG " + l); } }

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-public class RaceTests : Dump
+public class RaceTests
 {
 	static void QuickRace() { Fresh("Dock", () => PlayerPrefs.SetString(Constants.SELECTED_CAR_FOR_RACE, Constants.QUICK_RACE_CAR_ID)); }
 	static GameObject PlayerCar { get { return GameObject.FindWithTag("PlayerCar"); } }
@@ -144,5 +144,92 @@ public class RaceTests : Dump
 		Assert.NotEqual(flame, Get<UISprite>("Race UI/End Panel/Gold Flame").spriteName);
 		Do("click Race UI/Menu", "wait 1");
 		Assert.Equal("Garage", Application.loadedLevelName);
+	}
+
+	static GameObject Box(string name, Vector3 position, Vector3 size)
+	{
+		var go = new GameObject(name);
+		go.transform.position = position;
+		go.AddComponent<BoxCollider>().size = size;
+		return go;
+	}
+
+	[Fact]
+	public void SpeedBrakeRestAndLateralMovesKeepToTheirCaps()
+	{
+		QuickRace();
+		var car = PlayerCar.GetComponent<Car>();
+		Assert.Equal(8f * 0.25f, car.GetRealTopSpeed());
+		Get<Track>("Track").AddPlayerControl();
+		float top = car.GetRealTopSpeed(), step = car.GetRealAcceleration(), side = car.GetRealHandling() / 10f;
+		Assert.Equal(8f * 0.22f + 1f, top, 4);
+		for (int i = 0; i < 300; i++) Control.Accelerate();
+		Assert.Equal(top, Control.currentSpeed, 4);
+		Control.Brake();
+		Assert.Equal(top - top * 0.01f, Control.currentSpeed, 4);
+		Control.Rest();
+		Assert.Equal(top - top * 0.01f - step, Control.currentSpeed, 4);
+		Control.MoveRight();
+		Assert.Equal(side, Control.currentLateralSpeed, 4);
+		Control.MoveLeft();
+		Assert.Equal(-side, Control.currentLateralSpeed, 4);
+		Control.LateralRest();
+		Assert.Equal(0f, Control.currentLateralSpeed);
+		Control.CompleteStop();
+		Control.Brake();
+		Assert.Equal(0f, Control.currentSpeed);
+	}
+
+	[Fact]
+	public void ObstaclesAheadAndBesideCapSpeedAndSteering()
+	{
+		QuickRace();
+		var car = PlayerCar.GetComponent<Car>();
+		float top = car.GetRealTopSpeed(), handling = car.GetRealHandling();
+		var wall = Box("Wall", new Vector3(0f, 0f, 18f), new Vector3(40f, 10f, 2f));
+		Control.FrontObastacleAvoidance();
+		for (int i = 0; i < 300; i++) Control.Accelerate();
+		Assert.Equal(top - (32f - 12f) / 30f * top, Control.currentSpeed, 3);
+
+		wall.SetActive(false);
+		var ahead = Object.Instantiate(Resources.Load("Prefabs/Boxer") as GameObject);
+		ahead.transform.position = new Vector3(0f, 0.5f, 28f);
+		var aheadControl = ahead.AddComponent<CarControl>();
+		for (int i = 0; i < 100; i++) aheadControl.Accelerate();
+		Control.FrontObastacleAvoidance();
+		Control.CompleteStop();
+		for (int i = 0; i < 300; i++) Control.Accelerate();
+		Assert.Equal(top - (32f - 18f) / 30f * (top - aheadControl.currentSpeed), Control.currentSpeed, 3);
+
+		ahead.transform.position = new Vector3(7f, 0.5f, 0f);
+		Box("Wall", new Vector3(-4.5f, 0f, 0f), new Vector3(2f, 10f, 40f));
+		Control.RightObastacleAvoidance();
+		Control.LeftObastacleAvoidance();
+		Control.MoveRight();
+		Assert.Equal(handling - (26f - 2f) / 25f * handling, Control.currentLateralSpeed, 3);
+		Control.MoveLeft();
+		Assert.Equal(0f, Control.currentLateralSpeed);
+	}
+
+	[Fact]
+	public void EndPanelPaysEachMedalReachedKeepsTheBetterTimeAndPaysNothingInAQuickRace()
+	{
+		Fresh("Bridge", () =>
+		{
+			SavedCar("car-1", "Boxer", 6f, Color.white, "BRIDGE");
+			PlayerPrefs.SetString("BRIDGE" + Constants.BEST_TIME, "00:11.0");
+		});
+		Get<RaceEndPanel>("Race UI/End Panel").Show("00:12.5", 0, 12, 5);
+		Do("wait 8");
+		Assert.Equal(500 + 500 + 1000 + 1500, Money);
+		Assert.True(Get<UIToggle>("Race UI/End Panel/Gold Checkbox").value);
+		Assert.Equal("00:11.0", PlayerPrefs.GetString("BRIDGE" + Constants.BEST_TIME));
+
+		QuickRace();
+		Get<RaceEndPanel>("Race UI/End Panel").Show("00:12.5", 0, 12, 5);
+		Do("wait 8");
+		Assert.Equal(0, Money);
+		Assert.Equal(0, PlayerPrefs.GetInt(Constants.PLAYER_NUM_RACES));
+		Assert.False(Get<UIButton>("Race UI/End Panel/Video").enabled);
 	}
 }
