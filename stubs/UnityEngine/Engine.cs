@@ -28,7 +28,7 @@ namespace UnityEngine
 		/// <summary>Where log lines go; the Player prints them.</summary>
 		public static Action<string> log = Console.WriteLine;
 
-		public static int frameCount { get; private set; }
+		private static int frameCount;
 
 		public static void RegisterScene(string name, Action build) { scenes[name] = build; }
 
