@@ -5,11 +5,11 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public class Collider : Component
+	public abstract class Collider : Component
 	{
 		public bool isTrigger;
-		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
-		internal virtual bool Raycast(Vector3 origin, Vector3 direction, out float distance) { distance = 0f; return false; }
+		public abstract Bounds bounds { get; }
+		internal abstract bool Raycast(Vector3 origin, Vector3 direction, out float distance);
 	}
 
 	/// <summary>A box turned and scaled with its object.</summary>
