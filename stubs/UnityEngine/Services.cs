@@ -10,7 +10,6 @@ namespace UnityEngine
 	{
 		public static float timeScale = 1f;
 		public static float deltaTime { get { return 0.02f * timeScale; } }
-		public static float time { get { return (float)Engine.now; } }
 	}
 
 	public class YieldInstruction { }
@@ -98,7 +97,6 @@ namespace UnityEngine
 		public bool loop;
 		public bool isPlaying { get; private set; }
 		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
 	}
 
 	[Serializable]
