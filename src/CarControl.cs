@@ -422,7 +422,7 @@ public class CarControl : MonoBehaviour {
                 float speedConstraint = 0;
                 if (allOthers)
                 {
-                        speedConstraint = this.GetComponent<Car> ().GetRealHandling () - othersObjs.Min (t => t.GetComponent<CarControl>().m_currentLateralSpeed);
+                        speedConstraint = this.GetComponent<Car> ().GetRealHandling () + othersObjs.Max (t => t.GetComponent<CarControl>().m_currentLateralSpeed);
                 } else {
                         speedConstraint = this.GetComponent<Car> ().GetRealHandling ();
                 }

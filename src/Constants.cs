@@ -272,7 +272,7 @@ public class Constants {
 		}
 		
 		// Next check the selected car's improvement list
-		return PlayerPrefs.GetString(selectedCar.id + Constants.CAR_IMPROVEMENT_LIST).Contains(itemName);
+		return System.Array.IndexOf(PlayerPrefs.GetString(selectedCar.id + Constants.CAR_IMPROVEMENT_LIST).Split(','), itemName) >= 0;
 	}
 
 	/// <summary>

@@ -36,11 +36,11 @@ public class NpcControl : MonoBehaviour {
 				gameObject.GetComponent<CarControl>().hitFirstNearDirectionWaypoint = true;
 			}
 			if (gameObject.GetComponent<CarControl>().backwards) {
-				while (other.transform != (Transform) gameObject.GetComponent<CarControl>().waypoints.Dequeue()) {
+				while (gameObject.GetComponent<CarControl>().waypoints.Contains(other.transform) && other.transform != (Transform) gameObject.GetComponent<CarControl>().waypoints.Dequeue()) {
 
 				}
 			} else {
-				while (other.transform != (Transform) gameObject.GetComponent<CarControl>().waypoints.Peek()) {
+				while (gameObject.GetComponent<CarControl>().waypoints.Contains(other.transform) && other.transform != (Transform) gameObject.GetComponent<CarControl>().waypoints.Peek()) {
 					gameObject.GetComponent<CarControl>().waypoints.Dequeue();
 				}
 			

@@ -180,6 +180,8 @@ public class RaceEndPanel : MonoBehaviour {
 			if (Advertisement.IsReady("rewardedVideo")) {
 				ShowOptions options = new ShowOptions {resultCallback = HandleRetryAdResultsRetry};
 				Advertisement.Show("rewardedVideo", options);
+			} else {
+				Constants.TransitionScene(Application.loadedLevelName);
 			}
 		} else {
 			Constants.TransitionScene(Application.loadedLevelName);
@@ -214,6 +216,8 @@ public class RaceEndPanel : MonoBehaviour {
 			if (Advertisement.IsReady("rewardedVideo")) {
 				ShowOptions options = new ShowOptions {resultCallback = HandleRetryAdResultsGarage};
 				Advertisement.Show("rewardedVideo", options);
+			} else {
+				Constants.TransitionScene("Garage");
 			}
 		} else {
 			Constants.TransitionScene("Garage");

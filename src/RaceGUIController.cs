@@ -131,7 +131,7 @@ public class RaceGUIController : MonoBehaviour {
 		yield return new WaitForSeconds(1);
 		// Fade out time
 		TweenPosition.Begin(timeLabel.gameObject, 2, timeLabel.transform.localPosition + new Vector3(0,200,0));
-		TweenPosition.Begin(tenthsLabel.gameObject, 2, timeLabel.transform.localPosition + new Vector3(0,200,0));
+		TweenPosition.Begin(tenthsLabel.gameObject, 2, tenthsLabel.transform.localPosition + new Vector3(0,200,0));
 		TweenAlpha.Begin(timeLabel.gameObject, 1, 0);
 		TweenAlpha.Begin(tenthsLabel.gameObject, 1, 0);
 		TweenAlpha.Begin(speedometer.gameObject, 1, 0);

@@ -146,7 +146,7 @@ public class ShopPanel : MonoBehaviour {
 									PlayerPrefs.SetString(car.id + Constants.CAR_IMPROVEMENT_LIST, improvementList);
 								}
 
-								// The list is comma-joined and is later checked with Contains
+								// The list is comma-joined and is later split and checked
 								// against item names.
 								PlayerPrefs.SetString(car.id + Constants.CAR_IMPROVEMENT_LIST, PlayerPrefs.GetString(car.id + Constants.CAR_IMPROVEMENT_LIST) + "," + name);
 
@@ -209,7 +209,7 @@ public class ShopPanel : MonoBehaviour {
 							// owned.
 							foreach(Transform item2 in panel.transform.FindChild("Items")) {
 								string name2 = item2.FindChild("Name Label").GetComponent<UILabel>().text;
-								if(PlayerPrefs.GetString(car.id + Constants.CAR_IMPROVEMENT_LIST).Contains(name2)) {
+								if(System.Array.IndexOf(PlayerPrefs.GetString(car.id + Constants.CAR_IMPROVEMENT_LIST).Split(','), name2) >= 0) {
 									item2.GetComponent<ShopItem>().purchased.SetActive(true);
 									item2.GetComponent<UIToggle>().value = false;
 								}

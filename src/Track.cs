@@ -37,7 +37,7 @@ public class Track : MonoBehaviour {
 		// A quick race uses this model with the prefab's own stats and colour.
 		string name = "Anzio";
 
-		if(id != Constants.QUICK_RACE_CAR_ID) {
+		if(id != string.Empty && id != Constants.QUICK_RACE_CAR_ID) {
 			name = PlayerPrefs.GetString(id + Constants.CAR_NAME);
 		}
 

@@ -45,6 +45,10 @@ public class RaceTests
 		Assert.Equal("car-1", car.id);
 		Assert.Equal(9f, car.topSpeed);
 		Assert.Equal(Color.red, car.transform.Find("Car/Body").GetComponent<MeshRenderer>().material.color);
+
+		Fresh("Bridge", () => PlayerPrefs.SetString(Constants.SELECTED_CAR_FOR_RACE, string.Empty));
+		Assert.Equal("Anzio", PlayerCar.name);
+		Assert.Equal(8f, PlayerCar.GetComponent<Car>().topSpeed);
 	}
 
 	[Fact]
@@ -70,7 +74,12 @@ public class RaceTests
 		Assert.True(Control.currentSpeed < speed);
 		Do("press Race UI/Pedal", "wait 3");
 		Assert.True(Control.hitFirstNearDirectionWaypoint, PlayerCar.transform.position.ToString() + Control.currentSpeed);
-		Assert.True(Control.waypoints.Count < GameObject.Find("Track").transform.childCount);
+		int ahead = Control.waypoints.Count;
+		Assert.True(ahead < GameObject.Find("Track").transform.childCount);
+		// Turning back through the gates passed leaves the gates ahead as they are.
+		PlayerCar.transform.position = new Vector3(0f, 0.333f, System.MathF.Floor(PlayerCar.transform.position.z / 200f) * 200f - 205f);
+		Do("wait 0.3");
+		Assert.Equal(ahead, Control.waypoints.Count);
 	}
 
 	[Fact]
@@ -82,10 +91,15 @@ public class RaceTests
 		var forward = cars.Single(c => c.transform.position.x > 0);
 		var backward = cars.Single(c => c.transform.position.x < 0);
 		float forwardZ = forward.transform.position.z, backwardZ = backward.transform.position.z;
-		Do("wait 1");
+		Do("wait 2");
 		Assert.True(forward.transform.position.z > forwardZ + 30f);
 		Assert.True(backward.transform.position.z < backwardZ - 30f);
 		Assert.True(backward.GetComponent<CarControl>().backwards);
+		// Back through the gate it passed last, the car keeps the gates ahead.
+		int ahead = backward.GetComponent<CarControl>().waypoints.Count;
+		backward.transform.position = new Vector3(backward.transform.position.x, backward.transform.position.y, System.MathF.Ceiling(backward.transform.position.z / 200f) * 200f + 5f);
+		Do("wait 0.3");
+		Assert.Equal(ahead, backward.GetComponent<CarControl>().waypoints.Count);
 		Do("wait 120");
 		Assert.True(forward == null && backward == null);
 		Assert.NotEmpty(Engine.Roots().Where(o => o.name == "Traffic Car").ToList());
@@ -202,11 +216,19 @@ public class RaceTests
 		Assert.Equal(top - (32f - 18f) / 30f * (top - aheadControl.currentSpeed), Control.currentSpeed, 3);
 
 		ahead.transform.position = new Vector3(7f, 0.5f, 0f);
-		Box("Wall", new Vector3(-4.5f, 0f, 0f), new Vector3(2f, 10f, 40f));
+		var side = Box("Wall", new Vector3(-4.5f, 0f, 0f), new Vector3(2f, 10f, 40f));
 		Control.RightObastacleAvoidance();
 		Control.LeftObastacleAvoidance();
 		Control.MoveRight();
 		Assert.Equal(handling - (26f - 2f) / 25f * handling, Control.currentLateralSpeed, 3);
+		Control.MoveLeft();
+		Assert.Equal(0f, Control.currentLateralSpeed);
+
+		// A car on the left drifting right, toward this one, holds the steering left.
+		side.SetActive(false);
+		ahead.transform.position = new Vector3(-7f, 0.5f, 0f);
+		aheadControl.MoveRight();
+		Control.LeftObastacleAvoidance();
 		Control.MoveLeft();
 		Assert.Equal(0f, Control.currentLateralSpeed);
 	}
