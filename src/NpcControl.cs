@@ -35,12 +35,16 @@ public class NpcControl : MonoBehaviour {
 			                  gameObject.transform.forward) < 5.0f) {
 				gameObject.GetComponent<CarControl>().hitFirstNearDirectionWaypoint = true;
 			}
+			// A waypoint already passed leaves the queue as it is.
+			if (!gameObject.GetComponent<CarControl>().waypoints.Contains(other.transform)) {
+				return;
+			}
 			if (gameObject.GetComponent<CarControl>().backwards) {
-				while (gameObject.GetComponent<CarControl>().waypoints.Contains(other.transform) && other.transform != (Transform) gameObject.GetComponent<CarControl>().waypoints.Dequeue()) {
+				while (other.transform != (Transform) gameObject.GetComponent<CarControl>().waypoints.Dequeue()) {
 
 				}
 			} else {
-				while (gameObject.GetComponent<CarControl>().waypoints.Contains(other.transform) && other.transform != (Transform) gameObject.GetComponent<CarControl>().waypoints.Peek()) {
+				while (other.transform != (Transform) gameObject.GetComponent<CarControl>().waypoints.Peek()) {
 					gameObject.GetComponent<CarControl>().waypoints.Dequeue();
 				}
 			
