@@ -272,7 +272,14 @@ public class Constants {
 		}
 		
 		// Next check the selected car's improvement list
-		return System.Array.IndexOf(PlayerPrefs.GetString(selectedCar.id + Constants.CAR_IMPROVEMENT_LIST).Split(','), itemName) >= 0;
+		return HasImprovement(selectedCar, itemName);
+	}
+
+	/// <summary>
+	/// Whether the car's comma-joined improvement list holds the item's whole name.
+	/// </summary>
+	public static bool HasImprovement(Car car, string itemName) {
+		return System.Array.IndexOf(PlayerPrefs.GetString(car.id + Constants.CAR_IMPROVEMENT_LIST).Split(','), itemName) >= 0;
 	}
 
 	/// <summary>

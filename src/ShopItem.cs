@@ -33,7 +33,7 @@ public class ShopItem : MonoBehaviour {
 			}
 
 			// Preview the improvement only if the car doesn't have it yet
-			if(System.Array.IndexOf(PlayerPrefs.GetString(car.id + Constants.CAR_IMPROVEMENT_LIST).Split(','), transform.FindChild("Name Label").GetComponent<UILabel>().text) < 0) {
+			if(!Constants.HasImprovement(car, transform.FindChild("Name Label").GetComponent<UILabel>().text)) {
 				// Reset improvements on the car
 				CarInfoPanel.Get().SetAccel(car.acceleration, 0);
 				CarInfoPanel.Get().SetTopSpeed(car.topSpeed, 0);

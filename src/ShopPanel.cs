@@ -209,7 +209,7 @@ public class ShopPanel : MonoBehaviour {
 							// owned.
 							foreach(Transform item2 in panel.transform.FindChild("Items")) {
 								string name2 = item2.FindChild("Name Label").GetComponent<UILabel>().text;
-								if(System.Array.IndexOf(PlayerPrefs.GetString(car.id + Constants.CAR_IMPROVEMENT_LIST).Split(','), name2) >= 0) {
+								if(Constants.HasImprovement(car, name2)) {
 									item2.GetComponent<ShopItem>().purchased.SetActive(true);
 									item2.GetComponent<UIToggle>().value = false;
 								}
