@@ -40,11 +40,11 @@ public class NpcControl : MonoBehaviour {
 				return;
 			}
 			if (gameObject.GetComponent<CarControl>().backwards) {
-				while (other.transform != (Transform) gameObject.GetComponent<CarControl>().waypoints.Dequeue()) {
+				while (other.transform != gameObject.GetComponent<CarControl>().waypoints.Dequeue()) {
 
 				}
 			} else {
-				while (other.transform != (Transform) gameObject.GetComponent<CarControl>().waypoints.Peek()) {
+				while (other.transform != gameObject.GetComponent<CarControl>().waypoints.Peek()) {
 					gameObject.GetComponent<CarControl>().waypoints.Dequeue();
 				}
 			

@@ -63,7 +63,7 @@ public class PlayerControl : MonoBehaviour {
 		
 		if (other.transform.parent == GameObject.FindWithTag("Track").transform && gameObject.GetComponent<CarControl>().waypoints.Contains(other.transform)) {
 			gameObject.GetComponent<CarControl>().hitFirstNearDirectionWaypoint = true;
-			while (other.transform != (Transform) gameObject.GetComponent<CarControl>().waypoints.Peek()) {
+			while (other.transform != gameObject.GetComponent<CarControl>().waypoints.Peek()) {
 				gameObject.GetComponent<CarControl>().waypoints.Dequeue();
 			}
 

@@ -37,7 +37,7 @@ public class RacePanel : MonoBehaviour {
 			string bestTime = PlayerPrefs.HasKey(trackId + Constants.BEST_TIME) ? PlayerPrefs.GetString (trackId + Constants.BEST_TIME) : "--:--.-";
 			
 			string m = string.Empty;
-			for(int j = 0; j < (int)trackWinnings; j+= 50) {
+			for(int j = 0; j < trackWinnings; j+= 50) {
 				m += "$";
 			}
 			trackButton.transform.FindChild ("Unlock/Label").GetComponent<UILabel>().text = "$" + unlockAmnt;
