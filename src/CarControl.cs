@@ -227,16 +227,14 @@ public class CarControl : MonoBehaviour {
         {		
                 // Raycast
                 Vector3 fPosition = GetComponent<BoxCollider>().bounds.center + transform.forward * (GetComponent<BoxCollider>().size.z / 2);
-                // fLeftPosition lies on the right front corner and fRightPosition on the left;
-                // only the minimum distance is used, so the labels do not change the result.
-                Vector3 fLeftPosition = GetComponent<BoxCollider>().bounds.center + transform.right * (GetComponent<BoxCollider>().size.x / 2) + transform.forward * (GetComponent<BoxCollider>().size.z / 2);
-                Vector3 fRightPosition = GetComponent<BoxCollider>().bounds.center + transform.right * (GetComponent<BoxCollider>().size.x / 2) * -1 + transform.forward * (GetComponent<BoxCollider>().size.z / 2);
+                Vector3 fRightPosition = GetComponent<BoxCollider>().bounds.center + transform.right * (GetComponent<BoxCollider>().size.x / 2) + transform.forward * (GetComponent<BoxCollider>().size.z / 2);
+                Vector3 fLeftPosition = GetComponent<BoxCollider>().bounds.center + transform.right * (GetComponent<BoxCollider>().size.x / 2) * -1 + transform.forward * (GetComponent<BoxCollider>().size.z / 2);
                 Debug.DrawLine (fPosition, fPosition + transform.forward * 5, Color.red);
-                Debug.DrawLine (fLeftPosition, fLeftPosition + transform.forward * 5, Color.red);
                 Debug.DrawLine (fRightPosition, fRightPosition + transform.forward * 5, Color.red);
+                Debug.DrawLine (fLeftPosition, fLeftPosition + transform.forward * 5, Color.red);
                 RaycastHit launchHit;
-                RaycastHit launchL_Hit;
                 RaycastHit launchR_Hit;
+                RaycastHit launchL_Hit;
                 List<float> distances = new List<float>();
                 // This stays true only if every hit belongs to a car; any other obstacle makes the
                 // constraint scale with full top speed.
@@ -252,16 +250,6 @@ public class CarControl : MonoBehaviour {
                                 othersObjs.Add(launchHit.transform);
                         }
                 }
-                if (Physics.Raycast(fLeftPosition, transform.forward, out launchL_Hit, FRONT_OBSTACLE_DISTANCE, ~LayerMask.GetMask("Track", "Waypoint", "Terrain")))
-                {
-                        distances.Add(Vector3.Distance (fLeftPosition, launchL_Hit.point));
-                        if (launchL_Hit.collider.gameObject.GetComponent("CarControl") as CarControl == null)
-                        {
-                                allOthers = false;
-                        }else{
-                                othersObjs.Add(launchL_Hit.transform);
-                        }
-                }
                 if (Physics.Raycast(fRightPosition, transform.forward, out launchR_Hit, FRONT_OBSTACLE_DISTANCE, ~LayerMask.GetMask("Track", "Waypoint", "Terrain")))
                 {
                         distances.Add(Vector3.Distance (fRightPosition, launchR_Hit.point));
@@ -270,6 +258,16 @@ public class CarControl : MonoBehaviour {
                                 allOthers = false;
                         }else{
                                 othersObjs.Add(launchR_Hit.transform);
+                        }
+                }
+                if (Physics.Raycast(fLeftPosition, transform.forward, out launchL_Hit, FRONT_OBSTACLE_DISTANCE, ~LayerMask.GetMask("Track", "Waypoint", "Terrain")))
+                {
+                        distances.Add(Vector3.Distance (fLeftPosition, launchL_Hit.point));
+                        if (launchL_Hit.collider.gameObject.GetComponent("CarControl") as CarControl == null)
+                        {
+                                allOthers = false;
+                        }else{
+                                othersObjs.Add(launchL_Hit.transform);
                         }
                 }
                 if (distances.Count > 0) {
@@ -305,14 +303,14 @@ public class CarControl : MonoBehaviour {
         {
                 // Raycast
                 Vector3 fRightPosition = GetComponent<Collider>().bounds.center + transform.right * (GetComponent<BoxCollider>().size.x / 2);
-                Vector3 fRight_RightPosition = GetComponent<Collider>().bounds.center + transform.right * (GetComponent<BoxCollider>().size.x / 2) + transform.forward * (GetComponent<BoxCollider>().size.z / 2);
-                Vector3 fRight_LeftPosition = GetComponent<Collider>().bounds.center + transform.right * (GetComponent<BoxCollider>().size.x / 2) + transform.forward * -1 * (GetComponent<BoxCollider>().size.z / 2);
+                Vector3 fRightFrontPosition = GetComponent<Collider>().bounds.center + transform.right * (GetComponent<BoxCollider>().size.x / 2) + transform.forward * (GetComponent<BoxCollider>().size.z / 2);
+                Vector3 fRightRearPosition = GetComponent<Collider>().bounds.center + transform.right * (GetComponent<BoxCollider>().size.x / 2) + transform.forward * -1 * (GetComponent<BoxCollider>().size.z / 2);
                 Debug.DrawLine (fRightPosition, fRightPosition + transform.right * 5, Color.red);
-                Debug.DrawLine (fRight_RightPosition, fRight_RightPosition + transform.right * 5, Color.red);
-                Debug.DrawLine (fRight_LeftPosition, fRight_LeftPosition + transform.right * 5, Color.red);
+                Debug.DrawLine (fRightFrontPosition, fRightFrontPosition + transform.right * 5, Color.red);
+                Debug.DrawLine (fRightRearPosition, fRightRearPosition + transform.right * 5, Color.red);
                 RaycastHit launchHit;
-                RaycastHit launchL_Hit;
-                RaycastHit launchR_Hit;
+                RaycastHit launchFrontHit;
+                RaycastHit launchRearHit;
                 List<float> distances = new List<float>();
                 bool allOthers = true;
 			List<Transform> othersObjs = new List<Transform>();
@@ -326,24 +324,24 @@ public class CarControl : MonoBehaviour {
 						othersObjs.Add(launchHit.transform);
 				}
 		}
-		if (Physics.Raycast(fRight_RightPosition, transform.right, out launchL_Hit, LATERAL_OBSTACLE_DISTANCE, ~LayerMask.GetMask("Track", "Waypoint", "Terrain")))
+		if (Physics.Raycast(fRightFrontPosition, transform.right, out launchFrontHit, LATERAL_OBSTACLE_DISTANCE, ~LayerMask.GetMask("Track", "Waypoint", "Terrain")))
                 {
-                        distances.Add(Vector3.Distance (fRight_RightPosition, launchL_Hit.point));
-                        if (launchL_Hit.collider.gameObject.GetComponent("CarControl") as CarControl == null)
+                        distances.Add(Vector3.Distance (fRightFrontPosition, launchFrontHit.point));
+                        if (launchFrontHit.collider.gameObject.GetComponent("CarControl") as CarControl == null)
                         {
                                 allOthers = false;
                         }else{
-                                othersObjs.Add(launchL_Hit.transform);
+                                othersObjs.Add(launchFrontHit.transform);
                         }
 		}
-		if (Physics.Raycast(fRight_LeftPosition, transform.right, out launchR_Hit, LATERAL_OBSTACLE_DISTANCE, ~LayerMask.GetMask("Track", "Waypoint", "Terrain")))
+		if (Physics.Raycast(fRightRearPosition, transform.right, out launchRearHit, LATERAL_OBSTACLE_DISTANCE, ~LayerMask.GetMask("Track", "Waypoint", "Terrain")))
 		{
-			distances.Add(Vector3.Distance (fRight_LeftPosition, launchR_Hit.point));
-			if (launchR_Hit.collider.gameObject.GetComponent("CarControl") as CarControl == null)
+			distances.Add(Vector3.Distance (fRightRearPosition, launchRearHit.point));
+			if (launchRearHit.collider.gameObject.GetComponent("CarControl") as CarControl == null)
 			{
 				allOthers = false;
 			}else{
-					othersObjs.Add(launchR_Hit.transform);
+					othersObjs.Add(launchRearHit.transform);
 			}
 		}
 		if (distances.Count > 0) {
@@ -375,14 +373,14 @@ public class CarControl : MonoBehaviour {
         {
                 // Raycast
                 Vector3 fLeftPosition = GetComponent<Collider>().bounds.center + transform.right * -1 * (GetComponent<BoxCollider>().size.x / 2);
-                Vector3 fLeft_LeftPosition = GetComponent<Collider>().bounds.center + transform.right * -1 * (GetComponent<BoxCollider>().size.x / 2) + transform.forward * (GetComponent<BoxCollider>().size.z / 2);
-                Vector3 fLeft_RightPosition = GetComponent<Collider>().bounds.center + transform.right * -1 * (GetComponent<BoxCollider>().size.x / 2) + transform.forward * -1 * (GetComponent<BoxCollider>().size.z / 2);
+                Vector3 fLeftFrontPosition = GetComponent<Collider>().bounds.center + transform.right * -1 * (GetComponent<BoxCollider>().size.x / 2) + transform.forward * (GetComponent<BoxCollider>().size.z / 2);
+                Vector3 fLeftRearPosition = GetComponent<Collider>().bounds.center + transform.right * -1 * (GetComponent<BoxCollider>().size.x / 2) + transform.forward * -1 * (GetComponent<BoxCollider>().size.z / 2);
                 Debug.DrawLine (fLeftPosition, fLeftPosition + transform.right * -5, Color.red);
-                Debug.DrawLine (fLeft_LeftPosition, fLeft_LeftPosition + transform.right * -5, Color.red);
-                Debug.DrawLine (fLeft_RightPosition, fLeft_RightPosition + transform.right * -5, Color.red);
+                Debug.DrawLine (fLeftFrontPosition, fLeftFrontPosition + transform.right * -5, Color.red);
+                Debug.DrawLine (fLeftRearPosition, fLeftRearPosition + transform.right * -5, Color.red);
                 RaycastHit launchHit;
-                RaycastHit launchL_Hit;
-                RaycastHit launchR_Hit;
+                RaycastHit launchFrontHit;
+                RaycastHit launchRearHit;
 		List<float> distances = new List<float>();
         bool allOthers = true;
         List<Transform> othersObjs = new List<Transform>();
@@ -396,24 +394,24 @@ public class CarControl : MonoBehaviour {
                         othersObjs.Add(launchHit.transform);
                 }
         }
-        if(Physics.Raycast(fLeft_LeftPosition, transform.right * -1, out launchL_Hit, LATERAL_OBSTACLE_DISTANCE, ~LayerMask.GetMask("Track", "Waypoint", "Terrain")))
+        if(Physics.Raycast(fLeftFrontPosition, transform.right * -1, out launchFrontHit, LATERAL_OBSTACLE_DISTANCE, ~LayerMask.GetMask("Track", "Waypoint", "Terrain")))
         {
-                distances.Add(Vector3.Distance (fLeft_LeftPosition, launchL_Hit.point));
-                if (launchL_Hit.collider.gameObject.GetComponent("CarControl") as CarControl == null)
+                distances.Add(Vector3.Distance (fLeftFrontPosition, launchFrontHit.point));
+                if (launchFrontHit.collider.gameObject.GetComponent("CarControl") as CarControl == null)
                 {
                         allOthers = false;
                 }else{
-                        othersObjs.Add(launchL_Hit.transform);
+                        othersObjs.Add(launchFrontHit.transform);
                 }
         }
-        if(Physics.Raycast(fLeft_RightPosition, transform.right * -1, out launchR_Hit, LATERAL_OBSTACLE_DISTANCE, ~LayerMask.GetMask("Track", "Waypoint", "Terrain")))
+        if(Physics.Raycast(fLeftRearPosition, transform.right * -1, out launchRearHit, LATERAL_OBSTACLE_DISTANCE, ~LayerMask.GetMask("Track", "Waypoint", "Terrain")))
         {
-                distances.Add(Vector3.Distance (fLeft_RightPosition, launchR_Hit.point));
-                if (launchR_Hit.collider.gameObject.GetComponent("CarControl") as CarControl == null)
+                distances.Add(Vector3.Distance (fLeftRearPosition, launchRearHit.point));
+                if (launchRearHit.collider.gameObject.GetComponent("CarControl") as CarControl == null)
                 {
                         allOthers = false;
                 }else{
-                        othersObjs.Add(launchR_Hit.transform);
+                        othersObjs.Add(launchRearHit.transform);
                 }
         }
         if (distances.Count > 0) {
