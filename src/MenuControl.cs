@@ -34,7 +34,7 @@ public class MenuControl : MonoBehaviour
 			{
 				// The scene change waits for the callback, so the race only loads after the ad
 				// closes.
-				var options = new ShowOptions { resultCallback = HandleRetryAdResults };
+				var options = new ShowOptions { resultCallback = HandleRaceAdResults };
 				Advertisement.Show("rewardedVideo", options);
 			}
 			else {
@@ -47,7 +47,7 @@ public class MenuControl : MonoBehaviour
 		}
 	}
 
-	private void HandleRetryAdResults (ShowResult result)
+	private void HandleRaceAdResults (ShowResult result)
 	{
 		switch (result) {
 			case ShowResult.Finished:

@@ -178,7 +178,7 @@ public class RaceEndPanel : MonoBehaviour {
 		Constants.ADD_COUNT++;
 		if (Constants.ADD_COUNT % Constants.TRANSITIONS_TO_AD == 0) {
 			if (Advertisement.IsReady("rewardedVideo")) {
-				ShowOptions options = new ShowOptions {resultCallback = HandleRetryAdResultsRetry};
+				ShowOptions options = new ShowOptions {resultCallback = HandleRetryAdResults};
 				Advertisement.Show("rewardedVideo", options);
 			} else {
 				Constants.TransitionScene(Application.loadedLevelName);
@@ -188,7 +188,7 @@ public class RaceEndPanel : MonoBehaviour {
 		}
 	}
 
-	private void HandleRetryAdResultsRetry(ShowResult result) {
+	private void HandleRetryAdResults(ShowResult result) {
 		switch (result)
 		{
 		case ShowResult.Finished:
@@ -214,7 +214,7 @@ public class RaceEndPanel : MonoBehaviour {
 		Constants.ADD_COUNT++;
 		if (Constants.ADD_COUNT % Constants.TRANSITIONS_TO_AD == 0) {
 			if (Advertisement.IsReady("rewardedVideo")) {
-				ShowOptions options = new ShowOptions {resultCallback = HandleRetryAdResultsGarage};
+				ShowOptions options = new ShowOptions {resultCallback = HandleGarageAdResults};
 				Advertisement.Show("rewardedVideo", options);
 			} else {
 				Constants.TransitionScene("Garage");
@@ -225,7 +225,7 @@ public class RaceEndPanel : MonoBehaviour {
 
 	}
 	
-	private void HandleRetryAdResultsGarage(ShowResult result) {
+	private void HandleGarageAdResults(ShowResult result) {
 		switch (result)
 		{
 		case ShowResult.Finished:

@@ -20,7 +20,7 @@ public class RaceGUIController : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		// Everything starts invisible, and StartCoroutine fades it in after one second.
+		// Everything starts invisible, and CountdownCoroutine fades it in after one second.
 		endPanel.alpha = 0;
 		speedometer.alpha = 0;
 		timeLabel.color = new Color(1,1,1,0);
@@ -31,7 +31,7 @@ public class RaceGUIController : MonoBehaviour {
 		countdownLabel.text = string.Empty;
 		countdownLabel.transform.localScale = Vector3.zero;
 
-		StartCoroutine(StartCoroutine());
+		StartCoroutine(CountdownCoroutine());
 		StartCoroutine(SpeedometerCoroutine());
 	}
 
@@ -55,7 +55,7 @@ public class RaceGUIController : MonoBehaviour {
 		}
 	}
 
-	private IEnumerator StartCoroutine () {
+	private IEnumerator CountdownCoroutine () {
 		// Wait one second
 		yield return new WaitForSeconds(1);
 

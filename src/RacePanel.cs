@@ -197,7 +197,7 @@ public class RacePanel : MonoBehaviour {
 			if (Advertisement.IsReady("rewardedVideo"))
 			{
 				ShowOptions options = new ShowOptions();
-				options.resultCallback = HandleRetryAdResults;
+				options.resultCallback = HandleRaceAdResults;
 				Advertisement.Show("rewardedVideo", options);
 			} else {
 				// When no ad is ready, the race loads at once with no reward.
@@ -212,7 +212,7 @@ public class RacePanel : MonoBehaviour {
 	/// Runs when the ad closes. The race scene loads whatever the result, and only a finished view
 	/// pays 5000.
 	/// </summary>
-	private void HandleRetryAdResults (ShowResult result) {
+	private void HandleRaceAdResults (ShowResult result) {
 		switch (result)
 		{
 		case ShowResult.Finished:
