@@ -64,26 +64,26 @@ public class CarSelectControl : MonoBehaviour {
 	{
 		foreach(string car in cars)
 		{
-			// Each entry is "identifier,name". For "CarA,Red", prefab "Prefabs/CarA" is loaded and
-			// its stats use keys starting with "Red".
-			string carIdentifier = car.Split(',')[0];
-			string carName = (car.Split(',').Length > 1 ? car.Split(',')[1] : string.Empty);
-			GameObject temporaryCarObj = Instantiate(Resources.Load("Prefabs/" + carIdentifier) as GameObject);
-			temporaryCarObj.name = carIdentifier;
+			// Each entry is "name,id". For "Boxer,<guid>", prefab "Prefabs/Boxer" is loaded and its
+			// stats use keys starting with the guid.
+			string carName = car.Split(',')[0];
+			string carId = (car.Split(',').Length > 1 ? car.Split(',')[1] : string.Empty);
+			GameObject temporaryCarObj = Instantiate(Resources.Load("Prefabs/" + carName) as GameObject);
+			temporaryCarObj.name = carName;
 			temporaryCarObj.transform.parent = carPosition.transform;
 			temporaryCarObj.transform.localPosition = Vector3.zero;
 			temporaryCarObj.transform.localRotation = Quaternion.identity;
 			// Every car starts hidden; the one active child is the selected car.
 			temporaryCarObj.SetActive(false);
-			temporaryCarObj.GetComponent<Car>().id = carName;
+			temporaryCarObj.GetComponent<Car>().id = carId;
 
-			// An unnamed car keeps its prefab's stats. A missing key reads as 0.
-			if(carName != string.Empty)
+			// A car with no id keeps its prefab's stats. A missing key reads as 0.
+			if(carId != string.Empty)
 			{
-				temporaryCarObj.GetComponent<Car>().handling = PlayerPrefs.GetFloat(carName + Constants.CAR_HANDLING);
-				temporaryCarObj.GetComponent<Car>().acceleration = PlayerPrefs.GetFloat(carName + Constants.CAR_ACCEL);
-				temporaryCarObj.GetComponent<Car>().topSpeed = PlayerPrefs.GetFloat(carName + Constants.CAR_TOP_SPEED);
-				temporaryCarObj.GetComponent<Car>().SetColor(new Color(PlayerPrefs.GetFloat(carName + Constants.CAR_COLOR_R), PlayerPrefs.GetFloat(carName + Constants.CAR_COLOR_G), PlayerPrefs.GetFloat(carName + Constants.CAR_COLOR_B)));
+				temporaryCarObj.GetComponent<Car>().handling = PlayerPrefs.GetFloat(carId + Constants.CAR_HANDLING);
+				temporaryCarObj.GetComponent<Car>().acceleration = PlayerPrefs.GetFloat(carId + Constants.CAR_ACCEL);
+				temporaryCarObj.GetComponent<Car>().topSpeed = PlayerPrefs.GetFloat(carId + Constants.CAR_TOP_SPEED);
+				temporaryCarObj.GetComponent<Car>().SetColor(new Color(PlayerPrefs.GetFloat(carId + Constants.CAR_COLOR_R), PlayerPrefs.GetFloat(carId + Constants.CAR_COLOR_G), PlayerPrefs.GetFloat(carId + Constants.CAR_COLOR_B)));
 
 			}
 		}
@@ -109,7 +109,7 @@ public class CarSelectControl : MonoBehaviour {
 		foreach(string car in cars)
 		{
 			GameObject.Find("Garage/Turn Platform/Car Position/" + car.Split(',')[0]).SetActive(false);
-			// This matches the identifier, not the name after the comma.
+			// This matches the name, not the id after the comma.
 			if(car.Split(',')[0] == carName)
 			{
 				GameObject.Find("Garage/Turn Platform/Car Position/" + car.Split(',')[0]).SetActive(true);
