@@ -5,12 +5,12 @@ public class FlickeringLight : MonoBehaviour {
 	/// <summary>
 	/// Needs a Light on the same object.
 	/// </summary>
-	private Light testLight;
+	private Light flickeringLight;
 	public float minWaitTime;
 	public float maxWaitTime;
 	
 	void Start() {
-		testLight = GetComponent<Light>();
+		flickeringLight = GetComponent<Light>();
 		StartCoroutine(Flashing());
 	}
 	
@@ -19,7 +19,7 @@ public class FlickeringLight : MonoBehaviour {
 			// Each toggle comes after a random wait between the two bounds, so on and off spells
 			// vary.
 			yield return new WaitForSeconds(Random.Range(minWaitTime, maxWaitTime));
-			testLight.enabled = !testLight.enabled;
+			flickeringLight.enabled = !flickeringLight.enabled;
 		}
 	}
 }
