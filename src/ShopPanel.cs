@@ -28,7 +28,6 @@ public class ShopPanel : MonoBehaviour {
 
 		selectedPlayerCar = CarSelectControl.Get().GetSelectedCar().name;
 
-		int i = 0;
 		foreach(GameObject button in buttons) {
 			int raceUnlocker = PlayerPrefs.GetInt(button.name + Constants.UNLOCK_NUM);
 			// Races still needed, e.g. unlock at 5 with 3 done gives "Complete 2 more races to
@@ -43,8 +42,6 @@ public class ShopPanel : MonoBehaviour {
 			// of the panels.
 			eventDelegate.parameters[0] = new EventDelegate.Parameter(button.name);
 			EventDelegate.Add(button.transform.FindChild("Button").GetComponent<UIButton>().onClick, eventDelegate);
-
-			i++;
 		}
 	}
 
